@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using WPFRobotManipulator;
 using System.Windows.Automation;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;

@@ -561,7 +561,7 @@ namespace WPFPriviRel
                 var devs = list.GetHidDevices().ToArray();
                 foreach (var dev in devs)
                 {
-                    if (dev.MatchHidDevices(1155, 22352, null, null))
+                    if (DeviceFilterHelper.MatchHidDevices(dev, 1155, 22352, null, null))
                     {
                         found = true;
                         break;
@@ -610,7 +610,7 @@ namespace WPFPriviRel
             foreach (var dev in devs)
             {
                 //匹配设备vid = 0x0483, pid = 0x5750;
-                bool matched = dev.MatchHidDevices(1155, 22352, null, null);
+                bool matched = DeviceFilterHelper.MatchHidDevices(dev, 1155, 22352, null, null);
 
                 if (matched)
                 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Ink;
-using Ink_Canvas;
 using Microsoft.Win32;
 using HidSharp;
 using System.Threading;

@@ -1519,15 +1519,15 @@ namespace WPFPriviRel
                                     }
                                     #endregion
 
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
                                     // The stroke is added and kept in Last_Down_Stroke, so the
                                     // next move can take it off before drawing again.
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -1602,13 +1602,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
                             else    //Y轴方向长于X轴方向
@@ -1689,13 +1689,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -1769,13 +1769,13 @@ namespace WPFPriviRel
                                     }
 
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
 
@@ -1873,13 +1873,13 @@ namespace WPFPriviRel
                                     }
                                     #endregion
 
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -1953,13 +1953,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
                             else    //Y轴方向长于X轴方向
@@ -2038,13 +2038,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -2116,13 +2116,13 @@ namespace WPFPriviRel
                                     }
 
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
 
@@ -2956,13 +2956,13 @@ namespace WPFPriviRel
                                     }
                                     #endregion
 
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -3034,13 +3034,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
                             else    //Y轴方向长于X轴方向
@@ -3117,13 +3117,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -3196,13 +3196,13 @@ namespace WPFPriviRel
                                     }
 
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
 
@@ -3296,13 +3296,13 @@ namespace WPFPriviRel
                                     }
                                     #endregion
 
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -3374,13 +3374,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
                             else    //Y轴方向长于X轴方向
@@ -3455,13 +3455,13 @@ namespace WPFPriviRel
                                         con.Add(Cursor2_End);
                                     }
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                                 else
                                 {
@@ -3534,13 +3534,13 @@ namespace WPFPriviRel
                                     }
 
                                     #endregion
-                                    move_rec._connect_from.ConnectorStroke = new Stroke(con);              //线段
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Height = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Width = 4;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
-                                    move_rec._connect_from.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
-                                    WorkSpace.Strokes.Add(move_rec._connect_from.ConnectorStroke);
-                                    Last_Down_Stroke = move_rec._connect_from.ConnectorStroke;
+                                    move_rec._connect_to.ConnectorStroke = new Stroke(con);              //线段
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Height = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Width = 4;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.Color = Colors.Aqua;
+                                    move_rec._connect_to.ConnectorStroke.DrawingAttributes.IsHighlighter = true;       //荧光画笔效果
+                                    WorkSpace.Strokes.Add(move_rec._connect_to.ConnectorStroke);
+                                    Last_Down_Stroke = move_rec._connect_to.ConnectorStroke;
                                 }
                             }
 
@@ -3629,6 +3629,377 @@ namespace WPFPriviRel
                 }
             } 
             #endregion
+        }
+
+        //模块按下: 成为当前模块, 指令模块显示其按键
+        private void NewRect_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            Current_PosItem = sender as ActionRectangle;
+            if (Current_PosItem.Is_Special_Item)
+            {
+                Change_Selected_Button(Current_PosItem.Item_Speed - 200);
+            }
+            else
+            {
+                Change_Selected_Button(-1);
+            }
+        }
+
+        //左键按下模块: 完成或开始连线
+        private void NewRect_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Connect_Pressed_Item(sender);
+        }
+
+        //循环体按下: 成为当前循环体, 左键完成或开始连线
+        private void LIVLV_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            Current_LoopItem = sender as LoopItemVerLabView;
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                Connect_Pressed_Item(sender);
+            }
+        }
+
+        /// <summary>
+        /// A pending connection ends on the pressed block or loop; a connection armed from the
+        /// workspace menu starts from it.
+        /// </summary>
+        private void Connect_Pressed_Item(object Item)
+        {
+            if (Is_Connecting)
+            {
+                Finish_Connect(Item);
+            }
+            else if (_toConnetct)
+            {
+                Start_Connect(Item);
+            }
+        }
+
+        //从模块或循环体开始连线; 已有输出连接则取消
+        private void Start_Connect(object Source)
+        {
+            ActionRectangle Rect_Source = Source as ActionRectangle;
+            LoopItemVerLabView Loop_Source = Source as LoopItemVerLabView;
+            if (Rect_Source != null && !Rect_Source.Item_Connected)
+            {
+                StartPoint = new Point(InkCanvas.GetLeft(Rect_Source) + 48, InkCanvas.GetTop(Rect_Source) + 27);
+                ConnectType = 1;
+            }
+            else if (Loop_Source != null && !Loop_Source.Item_Connected)
+            {
+                StartPoint = new Point(InkCanvas.GetLeft(Loop_Source) + 120, InkCanvas.GetTop(Loop_Source) + 100);
+                ConnectType = 2;
+            }
+            else
+            {
+                Cancel_Connect();
+                return;
+            }
+            ConnectTarget = Source;
+            LastStroke = null;
+            Is_Connecting = true;
+            _toConnetct = true;
+        }
+
+        //连线到目标: 目标不能是源, 不能已有输入连接, 不能是起始模块
+        private void Finish_Connect(object Sink)
+        {
+            ActionRectangle Rect_Sink = Sink as ActionRectangle;
+            LoopItemVerLabView Loop_Sink = Sink as LoopItemVerLabView;
+            if (Sink == ConnectTarget || (Rect_Sink != null && (Rect_Sink.Item_be_Connected || Rect_Sink.Is_Start_Item)) || (Loop_Sink != null && Loop_Sink.Item_Be_Connected))
+            {
+                Cancel_Connect();
+                return;
+            }
+            Connector NewConnector = new Connector();
+            NewConnector.Parent = ConnectTarget;
+            NewConnector.Child = Sink;
+            NewConnector.ConnectorStroke = LastStroke;
+            NewConnector.ConnectionNumber = ItemConnectionNumber++;
+            ActionRectangle Rect_Source = ConnectTarget as ActionRectangle;
+            if (Rect_Source != null)
+            {
+                NewConnector.ConnectionType = Rect_Sink != null ? (int)ConnectionType.PosItemSourceToPosItemSink : (int)ConnectionType.PosItemSourceToLoopItemSink;
+                Rect_Source._connect_to = NewConnector;
+                Rect_Source.Item_Connected = true;
+            }
+            else
+            {
+                LoopItemVerLabView Loop_Source = ConnectTarget as LoopItemVerLabView;
+                NewConnector.ConnectionType = Rect_Sink != null ? (int)ConnectionType.LoopItemSourceToPosItemSink : (int)ConnectionType.LoopItemSourceToLoopItemSink;
+                Loop_Source._connect_to = NewConnector;
+                Loop_Source.Item_Connected = true;
+            }
+            if (Rect_Sink != null)
+            {
+                Rect_Sink._connect_from = NewConnector;
+                Rect_Sink.Item_be_Connected = true;
+            }
+            else
+            {
+                Loop_Sink._connect_from = NewConnector;
+                Loop_Sink.Item_Be_Connected = true;
+            }
+            // The preview stroke stays on the canvas as the connector's stroke.
+            LastStroke = null;
+            Is_Connecting = false;
+            _toConnetct = false;
+        }
+
+        //取消连线, 移除预览线
+        private void Cancel_Connect()
+        {
+            if (LastStroke != null)
+            {
+                WorkSpace.Strokes.Remove(LastStroke);
+                LastStroke = null;
+            }
+            Is_Connecting = false;
+            _toConnetct = false;
+        }
+
+        //模块拖动开始 (双击后的按下除外)
+        private void NewRect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (!_isDoubleClick)
+            {
+                ActionRectangle Rect_Temp = sender as ActionRectangle;
+                Start_Item_Drag(Rect_Temp, (int)MoveItemType.InItem, Rect_Temp._connect_from, Rect_Temp._connect_to, e);
+            }
+            else
+            {
+                _isDoubleClick = false;
+            }
+            // Handled, so the workspace does not start a selection under the block.
+            e.Handled = true;
+        }
+
+        //循环体拖动开始
+        private void LIVLV_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            LoopItemVerLabView Loop_Temp = sender as LoopItemVerLabView;
+            Start_Item_Drag(Loop_Temp, (int)MoveItemType.LoopItem, Loop_Temp._connect_from, Loop_Temp._connect_to, e);
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Arms a drag of Item. The connectors are snapshots: WorkSpace_MouseMove_Handler removes
+        /// their strokes and draws the dragged item's new ones. A press that has just started a
+        /// connection does not drag.
+        /// </summary>
+        private void Start_Item_Drag(UIElement Item, int MoveType, Connector From, Connector To, MouseButtonEventArgs e)
+        {
+            if (Is_Connecting)
+            {
+                return;
+            }
+            _isDown = true;
+            _isDragging = true;
+            _startPoint = e.GetPosition(WorkSpace);
+            MoveTarget = Item;
+            ItemMoveType = MoveType;
+            _Item_Connected_From = From;
+            _Item_Connected_To = To;
+            Last_Up_Stroke = null;
+            Last_Down_Stroke = null;
+            _isOverItem = false;
+        }
+
+        //拖动中移动目标, 在连线重绘之前
+        private void WorkSpace_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            UIElement Target = MoveTarget as UIElement;
+            if (_isDown && Target != null && e.LeftButton == MouseButtonState.Pressed)
+            {
+                Point Now = e.GetPosition(WorkSpace);
+                double Left = InkCanvas.GetLeft(Target);
+                double Top = InkCanvas.GetTop(Target);
+                if (double.IsNaN(Left) || double.IsNaN(Top))
+                {
+                    // A block taken out of a loop without a place yet is put under the pointer.
+                    InkCanvas.SetLeft(Target, Now.X - 48);
+                    InkCanvas.SetTop(Target, Now.Y - 27);
+                }
+                else
+                {
+                    InkCanvas.SetLeft(Target, Left + Now.X - _startPoint.X);
+                    InkCanvas.SetTop(Target, Top + Now.Y - _startPoint.Y);
+                }
+                _startPoint = Now;
+            }
+        }
+
+        private void NewRect_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            End_Item_Drag();
+        }
+
+        private void LIVLV_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            End_Item_Drag();
+        }
+
+        /// <summary>
+        /// Ends a drag. Connector is a struct, so the partner at the other end of each redrawn
+        /// connector gets the new stroke too.
+        /// </summary>
+        private void End_Item_Drag()
+        {
+            if (_isDragging)
+            {
+                Connector From = new Connector();
+                Connector To = new Connector();
+                if (ItemMoveType == (int)MoveItemType.InItem)
+                {
+                    From = (MoveTarget as ActionRectangle)._connect_from;
+                    To = (MoveTarget as ActionRectangle)._connect_to;
+                }
+                else if (ItemMoveType == (int)MoveItemType.LoopItem)
+                {
+                    From = (MoveTarget as LoopItemVerLabView)._connect_from;
+                    To = (MoveTarget as LoopItemVerLabView)._connect_to;
+                }
+                if (From.Parent is ActionRectangle)
+                {
+                    (From.Parent as ActionRectangle)._connect_to.ConnectorStroke = From.ConnectorStroke;
+                }
+                else if (From.Parent is LoopItemVerLabView)
+                {
+                    (From.Parent as LoopItemVerLabView)._connect_to.ConnectorStroke = From.ConnectorStroke;
+                }
+                if (To.Child is ActionRectangle)
+                {
+                    (To.Child as ActionRectangle)._connect_from.ConnectorStroke = To.ConnectorStroke;
+                }
+                else if (To.Child is LoopItemVerLabView)
+                {
+                    (To.Child as LoopItemVerLabView)._connect_from.ConnectorStroke = To.ConnectorStroke;
+                }
+            }
+            _isDown = false;
+            _isDragging = false;
+            _isdropping = false;
+            MoveTarget = null;
+            ItemMoveType = (int)MoveItemType.NoItem;
+        }
+
+        private void NewRect_MouseEnter(object sender, MouseEventArgs e)
+        {
+            // Over a block the connect preview stops at its edge. Not while dragging or choosing,
+            // since WorkSpace_MouseMove_Handler returns early while _isOverItem is set.
+            if (!_isDragging && !Is_Multi_Chosen_Start)
+            {
+                _isOverItem = true;
+            }
+        }
+
+        private void NewRect_MouseLeave(object sender, MouseEventArgs e)
+        {
+            _isOverItem = false;
+        }
+
+        //工作区空白处按下: 取消连线, 清除多选, 开始框选
+        private void WorkSpace_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Cancel_Connect();
+            while (Multi_Chose_Collection.Count != 0)
+            {
+                Set_Chosen_Look(Multi_Chose_Collection[0], false);
+                Multi_Chose_Collection.RemoveAt(0);
+            }
+            Is_Multi_Chosed = false;
+            Is_Multi_Chosen = false;
+            (WorkSpace.ContextMenu.Items[(int)ContextMenuMultiItems.ClearConnection] as MenuItem).IsEnabled = false;
+            Is_Multi_Chosen_Start = true;
+            Multi_Choose_Start_Point = e.GetPosition(Upward_Workspace_Gird);
+        }
+
+        //工作区松开: 结束拖动; 框选结束, 选中框内的模块与循环体
+        private void WorkSpace_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            End_Item_Drag();
+            if (Is_Multi_Chosen_Start)
+            {
+                Is_Multi_Chosen_Start = false;
+                Upward_Workspace_Gird.Children.Remove(Choose_Rec);
+                if (Is_Multi_Chosen)
+                {
+                    foreach (UIElement UIE_Temp in WorkSpace.Children)
+                    {
+                        FrameworkElement Item = UIE_Temp as FrameworkElement;
+                        double Left = InkCanvas.GetLeft(Item);
+                        double Top = InkCanvas.GetTop(Item);
+                        if (Left >= Multi_Choose_Point1.X && Top >= Multi_Choose_Point1.Y &&
+                            Left + Item.ActualWidth <= Multi_Choose_Point2.X && Top + Item.ActualHeight <= Multi_Choose_Point2.Y)
+                        {
+                            Set_Chosen_Look(Item, true);
+                            Multi_Chose_Collection.Add(Item);
+                        }
+                    }
+                    if (Multi_Chose_Collection.Count != 0)
+                    {
+                        Is_Multi_Chosed = true;
+                        (WorkSpace.ContextMenu.Items[(int)ContextMenuMultiItems.ClearConnection] as MenuItem).IsEnabled = true;
+                    }
+                }
+            }
+        }
+
+        //多选高亮 (Menu_LoopConnectorClear_Click 清除多选时去掉)
+        private void Set_Chosen_Look(UIElement Item, bool Chosen)
+        {
+            Brush Look = Chosen ? Brushes.DodgerBlue : Brushes.Transparent;
+            if (Item is ActionRectangle)
+            {
+                (Item as ActionRectangle).BorderRectangle.Fill = Look;
+            }
+            else
+            {
+                (Item as LoopItemVerLabView).LayoutRoot.BorderBrush = Look;
+            }
+        }
+
+        //右键菜单打开处, 添加和粘贴的位置
+        private void WorkSpace_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            Menu_Point = Mouse.GetPosition(WorkSpace);
+        }
+
+        //小地图: Dragger 跟随工作区滚动 (1/20)
+        private void WorkspaceViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            Canvas.SetLeft(Dragger, WorkspaceViewer.HorizontalOffset / 20.0);
+            Canvas.SetTop(Dragger, WorkspaceViewer.VerticalOffset / 20.0);
+        }
+
+        private void MiniMap_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Is_Dragging_Map = true;
+            MiniMap.CaptureMouse();
+            Scroll_To_Map_Point(e.GetPosition(MiniMap));
+        }
+
+        private void MiniMap_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (Is_Dragging_Map)
+            {
+                Scroll_To_Map_Point(e.GetPosition(MiniMap));
+            }
+        }
+
+        private void MiniMap_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            Is_Dragging_Map = false;
+            MiniMap.ReleaseMouseCapture();
+        }
+
+        //工作区滚动到小地图上的点, 点在 Dragger 中心
+        private void Scroll_To_Map_Point(Point Map_Point)
+        {
+            WorkspaceViewer.ScrollToHorizontalOffset((Map_Point.X - Dragger.Width / 2) * 20.0);
+            WorkspaceViewer.ScrollToVerticalOffset((Map_Point.Y - Dragger.Height / 2) * 20.0);
         }
 
         #endregion

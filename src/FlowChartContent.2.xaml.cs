@@ -204,6 +204,235 @@ namespace WPFPriviRel
             }
         }
 
+        //清除模块连接 (Menu_LoopConnectorClear_Click 的模块版本)
+        private void Clear_Connector_Click(object sender, RoutedEventArgs e)
+        {
+            if (Is_Multi_Chosed)
+            {
+                Menu_LoopConnectorClear_Click(sender, e);
+            }
+            else
+            {
+                Clear_Rect_Connector(Current_PosItem);
+            }
+        }
+
+        /// <summary>
+        /// Clears both links of a block: the stroke leaves WorkSpace and each end gets a fresh
+        /// Connector. A start block's incoming flag stays set, as it has no real incoming link.
+        /// </summary>
+        private void Clear_Rect_Connector(ActionRectangle Rect_Tar)
+        {
+            if (Rect_Tar.Item_Connected)
+            {
+                Connector Con_Temp = Rect_Tar._connect_to;
+                WorkSpace.Strokes.Remove(Con_Temp.ConnectorStroke);
+                if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
+                {
+                    ActionRectangle Rect_Temp = Con_Temp.Child as ActionRectangle;
+                    Rect_Temp._connect_from = new Connector();
+                    Rect_Temp.Item_be_Connected = false;
+                }
+                if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink)
+                {
+                    LoopItemVerLabView Loop_Temp = Con_Temp.Child as LoopItemVerLabView;
+                    Loop_Temp._connect_from = new Connector();
+                    Loop_Temp.Item_Be_Connected = false;
+                }
+                Rect_Tar._connect_to = new Connector();
+                Rect_Tar.Item_Connected = false;
+            }
+            if (Rect_Tar.Item_be_Connected && !Rect_Tar.Is_Start_Item)
+            {
+                Connector Con_Temp = Rect_Tar._connect_from;
+                WorkSpace.Strokes.Remove(Con_Temp.ConnectorStroke);
+                if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
+                {
+                    ActionRectangle Rect_Temp = Con_Temp.Parent as ActionRectangle;
+                    Rect_Temp._connect_to = new Connector();
+                    Rect_Temp.Item_Connected = false;
+                }
+                if (Con_Temp.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
+                {
+                    LoopItemVerLabView Loop_Temp = Con_Temp.Parent as LoopItemVerLabView;
+                    Loop_Temp._connect_to = new Connector();
+                    Loop_Temp.Item_Connected = false;
+                }
+                Rect_Tar._connect_from = new Connector();
+                Rect_Tar.Item_be_Connected = false;
+            }
+        }
+
+        //删除模块
+        private void Menu_DeletePos_Click(object sender, RoutedEventArgs e)
+        {
+            Clear_Rect_Connector(Current_PosItem);
+            if (Current_PosItem.Is_Start_Item)
+            {
+                Start_AR.Remove(Current_PosItem.Item_Belonged);
+            }
+            Multi_Chose_Collection.Remove(Current_PosItem);
+            WorkSpace.Children.Remove(Current_PosItem);
+        }
+
+        //删除循环体: 只清除这一个循环体的连接
+        private void Menu_LoopDelete_Click(object sender, RoutedEventArgs e)
+        {
+            bool Multi_Temp = Is_Multi_Chosed;
+            Is_Multi_Chosed = false;
+            Menu_LoopConnectorClear_Click(sender, e);
+            Is_Multi_Chosed = Multi_Temp;
+            Multi_Chose_Collection.Remove(Current_LoopItem);
+            WorkSpace.Children.Remove(Current_LoopItem);
+        }
+
+        //编辑动作, 与双击相同
+        private void EditMenu_Pos_Click(object sender, RoutedEventArgs e)
+        {
+            _test_MouseDoubleClick(Current_PosItem, null);
+            // No second press follows a menu edit.
+            _isDoubleClick = false;
+        }
+
+        private void NewRect_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            _test_MouseDoubleClick(sender, e);
+        }
+
+        //连接模块: 从模块或循环体的菜单开始连线, 从工作区菜单则由下一个按下的模块开始
+        private void Menu_ConnetPos_Click(object sender, RoutedEventArgs e)
+        {
+            object Source = ((sender as MenuItem).Parent as ContextMenu).PlacementTarget;
+            if (Source is ActionRectangle || Source is LoopItemVerLabView)
+            {
+                Start_Connect(Source);
+            }
+            else
+            {
+                Cancel_Connect();
+                _toConnetct = true;
+            }
+        }
+
+        //设为起始动作
+        private void Menu_SetAsStart_Click(object sender, RoutedEventArgs e)
+        {
+            ActionRectangle Rect_Temp = Current_PosItem;
+            if (Start_AR.ContainsKey(Last_Button_Num) && Start_AR[Last_Button_Num] != Rect_Temp)
+            {
+                Remove_Start_Flag(Start_AR[Last_Button_Num]);
+            }
+            Rect_Temp.Is_Start_Item = true;
+            Rect_Temp._Is_Loop_End = true;
+            Rect_Temp.Item_Belonged = Last_Button_Num;
+            Start_AR[Last_Button_Num] = Rect_Temp;
+            Storyboard sb = Rect_Temp.FindResource("maketostart") as Storyboard;
+            sb.Begin();
+
+            //起始模块的右键菜单, 与载入时相同
+            ContextMenu sam = new ContextMenu();
+            sam.Effect = new DropShadowEffect();
+            sam.Opacity = 0.8;
+            MenuItem _removeFlag = new MenuItem();
+            _removeFlag.Header = "Remove Flag";
+            _removeFlag.Click += Remove_Start_Flag_Click;
+            MenuItem _editAction = new MenuItem();
+            _editAction.Header = "Editing action";
+            _editAction.Click += EditMenu_Pos_Click;
+            MenuItem _connectModule = new MenuItem();
+            _connectModule.Header = "Connection module";
+            _connectModule.Click += Menu_ConnetPos_Click;
+            MenuItem _DeleteModule = new MenuItem();
+            _DeleteModule.Header = "Remove module";
+            _DeleteModule.Click += Menu_DeletePos_Click;
+            MenuItem _ClearConnection = new MenuItem();
+            _ClearConnection.Header = "Clear connection";
+            _ClearConnection.Click += Clear_Connector_Click;
+            sam.Items.Add(_removeFlag);
+            sam.Items.Add(new Separator());
+            sam.Items.Add(_editAction);
+            sam.Items.Add(new Separator());
+            sam.Items.Add(_connectModule);
+            sam.Items.Add(new Separator());
+            sam.Items.Add(_DeleteModule);
+            sam.Items.Add(_ClearConnection);
+            Rect_Temp.ContextMenu = sam;
+        }
+
+        //取消起始标志
+        private void Remove_Start_Flag_Click(object sender, RoutedEventArgs e)
+        {
+            Remove_Start_Flag(Current_PosItem);
+        }
+
+        /// <summary>
+        /// Makes a start block a plain block again: flags, Start_AR entry, start look and the
+        /// plain block menu of Create_Rect.
+        /// </summary>
+        private void Remove_Start_Flag(ActionRectangle Rect_Temp)
+        {
+            Rect_Temp.Is_Start_Item = false;
+            Rect_Temp._Is_Loop_End = false;
+            // Creat_StartRect's block is marked connected without an incoming link.
+            if (Rect_Temp._connect_from.Parent == null)
+            {
+                Rect_Temp.Item_be_Connected = false;
+            }
+            if (Start_AR.ContainsKey(Rect_Temp.Item_Belonged) && Start_AR[Rect_Temp.Item_Belonged] == Rect_Temp)
+            {
+                Start_AR.Remove(Rect_Temp.Item_Belonged);
+            }
+            (Rect_Temp.FindResource("maketostart") as Storyboard).Remove();
+            Rect_Temp.rectangle.RadiusX = 0;
+            Rect_Temp.rectangle.RadiusY = 0;
+            Rect_Temp.rectangle_Copy.RadiusX = 0;
+            Rect_Temp.rectangle_Copy.RadiusY = 0;
+            Rect_Temp.ContextMenu = Create_Rect().ContextMenu;
+        }
+
+        //设置循环次数
+        private void Edit_Menu_Loop_Click(object sender, RoutedEventArgs e)
+        {
+            string Input = Microsoft.VisualBasic.Interaction.InputBox("Loop times (1 - 65535)", "Set Loop", Current_LoopItem.Loop_Number.ToString());
+            int Loop_Time;
+            if (int.TryParse(Input, out Loop_Time) && Loop_Time >= 1 && Loop_Time <= 65535)
+            {
+                Current_LoopItem.Loop_Number = Loop_Time;
+                Current_LoopItem.LoopNumberTextBlock.Text = Loop_Time.ToString();
+            }
+            else if (Input != "")
+            {
+                MessageBox.Show("Illegal Number");
+            }
+        }
+
+        //添加动作, 指令模块, 循环体: 放在右键菜单打开处
+        private void Menu_AddMotion_Click(object sender, RoutedEventArgs e)
+        {
+            Add_Rect(Create_Rect());
+        }
+
+        private void Menu_AddSpecialPos_Click(object sender, RoutedEventArgs e)
+        {
+            Add_Rect(Creat_Special_Rec());
+        }
+
+        private void Add_Rect(ActionRectangle NewRect)
+        {
+            InkCanvas.SetLeft(NewRect, Menu_Point.X);
+            InkCanvas.SetTop(NewRect, Menu_Point.Y);
+            // Blocks go beneath the loops, so a loop sees a dragged block enter it.
+            WorkSpace.Children.Insert(0, NewRect);
+        }
+
+        private void Menu_AddLoop_Click(object sender, RoutedEventArgs e)
+        {
+            LoopItemVerLabView NewLoop = Create_Loop();
+            InkCanvas.SetLeft(NewLoop, Menu_Point.X);
+            InkCanvas.SetTop(NewLoop, Menu_Point.Y);
+            WorkSpace.Children.Add(NewLoop);
+        }
+
         //循环体中移出模块
         private void ActionRectangleContainer_MouseLeave(object sender, MouseEventArgs e)
         {
@@ -307,6 +536,7 @@ namespace WPFPriviRel
                     ItemMoveType = (int)MoveItemType.OutItem;
                     
                     Loop_Temp.Item_Content--;
+                    Loop_Temp.PosesinLoop[Loop_Temp.Item_Content] = null;
                    
                     // One slot is 64 px high, so the container shrinks by exactly one slot.
                     Loop_Temp.ActionRectangleContainer.Height -= 64;
@@ -339,6 +569,7 @@ namespace WPFPriviRel
                         // from the old index before the decrement. For example, index 3 showing
                         // "4" becomes index 2 showing "3".
                         XReflex.Text_Content.Text = XReflex.Item_Number.ToString();
+                        Loop_Temp.PosesinLoop[XReflex.Item_Number - 1] = XReflex;
                         XReflex.Item_Number--;
                     }
                 }
@@ -433,6 +664,7 @@ namespace WPFPriviRel
                 ItemMoveType = (int)MoveItemType.OutItem;
 
                 Loop_Temp.Item_Content--;
+                Loop_Temp.PosesinLoop[Loop_Temp.Item_Content] = null;
                 // An emptied loop is marked as not set again.
                 if (Loop_Temp.Item_Content == 0)
                 { Loop_Temp.Loop_Seted = false; }
@@ -707,7 +939,7 @@ namespace WPFPriviRel
                 {
                     // The new top is one slot higher. Index 3 moves from 202 to 138.
                     InkCanvas.SetTop(item, 10+(item.Item_Number-1) * 64);
-                    Current_LoopItem.PosesinLoop[Current_LoopItem.Item_Content-1] = Current_LoopItem.PosesinLoop[Current_LoopItem.Item_Content];
+                    Current_LoopItem.PosesinLoop[item.Item_Number - 1] = item;
                     item.Text_Content.Text = item.Item_Number.ToString();
                     item.Item_Number--;
                 }
@@ -716,6 +948,7 @@ namespace WPFPriviRel
             Current_LoopItem.ActionRectangleContainer.Children.Remove(Current_PosItem);
             // An emptied loop is marked as not set again.
             Current_LoopItem.Item_Content--;
+            Current_LoopItem.PosesinLoop[Current_LoopItem.Item_Content] = null;
             if (Current_LoopItem.Item_Content == 0)
             { Current_LoopItem.Loop_Seted = false; }
             // Height is recomputed from the count rather than shrunk by 64. Two remaining items

@@ -373,6 +373,97 @@ namespace WPFPriviRel
             }
 
         }
+
+        //循环体复制
+        private void Loop_Copy_Click(object sender, RoutedEventArgs e)
+        {
+            // Paste is enabled as for a block; a single loop is stored with CopyType 2.
+            Menu_Copy_Click(sender, e);
+            if (!Is_Multi_Chosed)
+            {
+                CopyType = 2;
+                Copy_Target = Current_LoopItem;
+            }
+        }
+
+        //粘贴: 放在右键菜单打开处, 复制品不带连接
+        private void Menu_Prase_Click(object sender, RoutedEventArgs e)
+        {
+            if (CopyType == 1)
+            {
+                Paste_Rect(Copy_Target as ActionRectangle, Menu_Point.X, Menu_Point.Y);
+            }
+            else if (CopyType == 2)
+            {
+                Paste_Loop(Copy_Target as LoopItemVerLabView, Menu_Point.X, Menu_Point.Y);
+            }
+            else if (CopyType == 3)
+            {
+                // The selection keeps its layout: its top-left corner goes to the menu point.
+                double Min_Left = double.MaxValue;
+                double Min_Top = double.MaxValue;
+                foreach (UIElement UIE_Temp in Multi_Chose_Collection)
+                {
+                    Min_Left = Math.Min(Min_Left, InkCanvas.GetLeft(UIE_Temp));
+                    Min_Top = Math.Min(Min_Top, InkCanvas.GetTop(UIE_Temp));
+                }
+                foreach (UIElement UIE_Temp in Multi_Chose_Collection)
+                {
+                    double Left = Menu_Point.X + InkCanvas.GetLeft(UIE_Temp) - Min_Left;
+                    double Top = Menu_Point.Y + InkCanvas.GetTop(UIE_Temp) - Min_Top;
+                    if (UIE_Temp is ActionRectangle)
+                    {
+                        Paste_Rect(UIE_Temp as ActionRectangle, Left, Top);
+                    }
+                    else
+                    {
+                        Paste_Loop(UIE_Temp as LoopItemVerLabView, Left, Top);
+                    }
+                }
+            }
+        }
+
+        //粘贴一个模块, 带设置和姿态
+        private void Paste_Rect(ActionRectangle _tartgetAR, double Left, double Top)
+        {
+            ActionRectangle TempRec = _tartgetAR.Is_Special_Item ? Creat_Special_Rec() : Create_Rect();
+            TempRec.Item_Speed = _tartgetAR.Item_Speed;
+            TempRec.Item_Delay = _tartgetAR.Item_Delay;
+            TempRec.Item_Music_State = _tartgetAR.Item_Music_State;
+            TempRec.Item_Music_Number = _tartgetAR.Item_Music_Number;
+            _tartgetAR.Position.CopyTo(TempRec.Position, 0);
+            TempRec._Is_Seted = _tartgetAR._Is_Seted;
+            InkCanvas.SetLeft(TempRec, Left);
+            InkCanvas.SetTop(TempRec, Top);
+            WorkSpace.Children.Insert(0, TempRec);
+        }
+
+        //粘贴一个循环体, 带次数和其中的模块 (放置同 ActionRectangleContainer_MouseEnter)
+        private void Paste_Loop(LoopItemVerLabView _tartgetLoop, double Left, double Top)
+        {
+            LoopItemVerLabView TempLoop = Create_Loop();
+            TempLoop.Loop_Number = _tartgetLoop.Loop_Number;
+            TempLoop.LoopNumberTextBlock.Text = _tartgetLoop.Loop_Number.ToString();
+            for (int i = 0; i < _tartgetLoop.Item_Content && i < 100; i++)
+            {
+                ActionRectangle In_Loop = Creat_In_Loop_Rec(_tartgetLoop.PosesinLoop[i]);
+                In_Loop.Item_Number = i;
+                if ((10 + i * 64) > (TempLoop.ActionRectangleContainer.Height - 100))
+                {
+                    TempLoop.ActionRectangleContainer.Height += 64;
+                }
+                In_Loop.Text_Content.Text = (i + 1).ToString();
+                TempLoop.ActionRectangleContainer.Children.Add(In_Loop);
+                TempLoop.PosesinLoop[i] = In_Loop;
+                InkCanvas.SetLeft(In_Loop, 20);
+                InkCanvas.SetTop(In_Loop, 10 + i * 64);
+                TempLoop.Item_Content++;
+                TempLoop.Loop_Seted = true;
+            }
+            InkCanvas.SetLeft(TempLoop, Left);
+            InkCanvas.SetTop(TempLoop, Top);
+            WorkSpace.Children.Add(TempLoop);
+        }
     }
     #endregion
 }

@@ -79,6 +79,7 @@ namespace WPFPriviRel
         private Collection<Connector> Rectangle_LoopConnector_Collection = new Collection<Connector>();
         private StrokeCollection Last_Rectangle_LoopStroks = new StrokeCollection();
         private Point StartPoint = new Point(0, 0);
+        private Point Menu_Point = new Point(0, 0);
         private Point EndPoint = new Point(0, 0);
         private int ConnectType = 0;
         private StylusPoint Line_Start = new StylusPoint(0, 0);
@@ -144,6 +145,11 @@ namespace WPFPriviRel
             MenuItem Menu_Connect = new MenuItem();
             Menu_Connect.Header = "Connection module";
             Menu_Connect.Click += Menu_ConnetPos_Click;
+            MenuItem Menu_Clear = new MenuItem();
+            Menu_Clear.Header = "Clear connection";
+            Menu_Clear.Click += Menu_LoopConnectorClear_Click;
+            // Enabled only while a multi-selection exists.
+            Menu_Clear.IsEnabled = false;
             Separator PasteSpace2 = new Separator();
             Separator PasteSpace1 = new Separator();
             MenuItem Menu_Parse = new MenuItem();
@@ -157,10 +163,13 @@ namespace WPFPriviRel
             _WSContextMenu.Items.Add(Menu_GoBack);
             _WSContextMenu.Items.Add(PasteSpace2);
             _WSContextMenu.Items.Add(Menu_Connect);
+            _WSContextMenu.Items.Add(Menu_Clear);
             _WSContextMenu.Items.Add(PasteSpace1);
             _WSContextMenu.Items.Add(Menu_Parse);
 
             WorkSpace.ContextMenu = _WSContextMenu;
+            // The window opens on page 1 with its start block.
+            Creat_StartRect(Last_Button_Num);
             //设置proofPos
             Proof_Positions[0] = 125;
             Proof_Positions[1] = 125;
@@ -343,6 +352,8 @@ namespace WPFPriviRel
             ClearPosImg.IsEnabled = false;
             SetDefaultImg.IsEnabled = false;
             FreeModeBtn.IsEnabled = false;
+            NumberSetImg.IsEnabled = false;
+            USBModeImg.IsEnabled = false;
             DefaultSelectGrid.Visibility = System.Windows.Visibility.Hidden;
             // Restores the same value the field initializer gives, so a later connection starts
             // from the initial version date.

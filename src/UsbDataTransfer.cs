@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 namespace WPFPriviRel
 {
@@ -25,6 +26,8 @@ namespace WPFPriviRel
     ///   FA one page name: number and GB2312 text
     ///   FB read the stored chart: the reply holds its F7 record frames, then its FA name frames
     ///   FC clear the stored chart
+    /// EncodeRecord/DecodeRecord and EncodeName/DecodeName turn F7 and FA payloads into plain
+    /// values and back.
     /// </summary>
     public static class UsbDataTransfer
     {
@@ -74,6 +77,81 @@ namespace WPFPriviRel
             frame[frame.Length - 1] = (byte)(sum & 0xFF);
             return frame;
         }
+
+        #region Chart records and names
+        // Byte widths of the record values before the 24 pose bytes.
+        private static readonly int[] Record_Widths = { 1, 2, 2, 1, 2, 1, 2 };
+
+        /// <summary>
+        /// The F7 payload of one record. values: number, speed, delay, loop flags, loop time,
+        /// music state, music number, then the 24 pose bytes.
+        /// </summary>
+        public static byte[] EncodeRecord(int[] values)
+        {
+            List<byte> payload = new List<byte>();
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (i < Record_Widths.Length && Record_Widths[i] == 2)
+                {
+                    payload.Add((byte)(values[i] >> 8));
+                }
+                payload.Add((byte)values[i]);
+            }
+            return payload.ToArray();
+        }
+
+        /// <summary>
+        /// The 31 values of an F7 reply frame (cmd then payload) in EncodeRecord's order; null when
+        /// the frame is not a whole record.
+        /// </summary>
+        public static int[] DecodeRecord(byte[] frame)
+        {
+            if (frame.Length != 36 || frame[0] != CMD_CHART_RECORD)
+            {
+                return null;
+            }
+            int[] values = new int[31];
+            int at = 1;
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (i < Record_Widths.Length && Record_Widths[i] == 2)
+                {
+                    values[i] = frame[at] << 8;
+                    at++;
+                }
+                values[i] += frame[at];
+                at++;
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// The FA payload of one page name: the number, then the name as GB2312.
+        /// </summary>
+        public static byte[] EncodeName(int number, string name)
+        {
+            byte[] text = Encoding.GetEncoding("gb2312").GetBytes(name);
+            byte[] payload = new byte[text.Length + 1];
+            payload[0] = (byte)number;
+            text.CopyTo(payload, 1);
+            return payload;
+        }
+
+        /// <summary>
+        /// The name held by an FA reply frame (cmd then payload), its number in number; null when
+        /// the frame is no name.
+        /// </summary>
+        public static string DecodeName(byte[] frame, out int number)
+        {
+            number = 0;
+            if (frame.Length < 2 || frame[0] != CMD_CHART_NAME)
+            {
+                return null;
+            }
+            number = frame[1];
+            return Encoding.GetEncoding("gb2312").GetString(frame, 2, frame.Length - 2);
+        }
+        #endregion
 
         /// <summary>
         /// Sends one command and reads its reply; see ReadReply. Null when the write fails.

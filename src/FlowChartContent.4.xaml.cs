@@ -32,6 +32,7 @@ namespace WPFPriviRel
             {
                 MessageBox.Show("Illegal Name");
                 numbercontrol.ChangeName();
+                return;
             }
 
             if (!(e.OldName.Equals(e.Name)))

@@ -3811,7 +3811,12 @@ namespace WPFPriviRel
         private void WorkSpace_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             UIElement Target = MoveTarget as UIElement;
-            if (_isDown && Target != null && e.LeftButton == MouseButtonState.Pressed)
+            if (_isDown && e.LeftButton != MouseButtonState.Pressed)
+            {
+                // The button came up outside the workspace.
+                End_Item_Drag();
+            }
+            else if (_isDown && Target != null)
             {
                 Point Now = e.GetPosition(WorkSpace);
                 double Left = InkCanvas.GetLeft(Target);

@@ -382,7 +382,11 @@ namespace WPFPriviRel
             {
                 Start_AR.Remove(Rect_Temp.Item_Belonged);
             }
-            (Rect_Temp.FindResource("maketostart") as Storyboard).Remove();
+            // Takes the "maketostart" animations off, then the plain corners.
+            Rect_Temp.rectangle.BeginAnimation(System.Windows.Shapes.Rectangle.RadiusXProperty, null);
+            Rect_Temp.rectangle.BeginAnimation(System.Windows.Shapes.Rectangle.RadiusYProperty, null);
+            Rect_Temp.rectangle_Copy.BeginAnimation(System.Windows.Shapes.Rectangle.RadiusXProperty, null);
+            Rect_Temp.rectangle_Copy.BeginAnimation(System.Windows.Shapes.Rectangle.RadiusYProperty, null);
             Rect_Temp.rectangle.RadiusX = 0;
             Rect_Temp.rectangle.RadiusY = 0;
             Rect_Temp.rectangle_Copy.RadiusX = 0;

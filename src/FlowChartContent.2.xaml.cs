@@ -91,52 +91,7 @@ namespace WPFPriviRel
                         ActionRectangle Rect_Tar = UIE_Temp as ActionRectangle;
                         // The selection highlight is removed along with the links.
                         Rect_Tar.BorderRectangle.Fill = System.Windows.Media.Brushes.Transparent;
-                        if (Rect_Tar.Item_Connected)
-                        {
-                            Connector Con_Temp = Rect_Tar._connect_to;
-                            WorkSpace.Strokes.Remove(Con_Temp.ConnectorStroke);
-                            if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
-                            {
-                                ActionRectangle Rect_Temp = Con_Temp.Child as ActionRectangle;
-                                Rect_Temp._connect_from = new Connector();
-                                Rect_Temp.Item_be_Connected = false;
-
-                                Rect_Tar._connect_to = new Connector();
-                                Rect_Tar.Item_Connected = false;
-                            }
-                            if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink)
-                            {
-                                LoopItemVerLabView Loop_Temp = Con_Temp.Child as LoopItemVerLabView;
-                                Loop_Temp._connect_from = new Connector();
-                                Loop_Temp.Item_Be_Connected = false;
-
-                                Rect_Tar._connect_to = new Connector();
-                                Rect_Tar.Item_Connected = false;
-                            }
-                        }
-                        if (Rect_Tar.Item_be_Connected)
-                        {
-                            Connector Con_Temp = Rect_Tar._connect_from;
-                            WorkSpace.Strokes.Remove(Con_Temp.ConnectorStroke);
-                            if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
-                            {
-                                ActionRectangle Rect_Temp = Con_Temp.Parent as ActionRectangle;
-                                Rect_Temp._connect_to = new Connector();
-                                Rect_Temp.Item_Connected = false;
-
-                                Rect_Tar._connect_from = new Connector();
-                                Rect_Tar.Item_be_Connected = false;
-                            }
-                            if (Con_Temp.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
-                            {
-                                LoopItemVerLabView Loop_Temp = Con_Temp.Parent as LoopItemVerLabView;
-                                Loop_Temp._connect_to = new Connector();
-                                Loop_Temp.Item_Connected = false;
-
-                                Rect_Tar._connect_from = new Connector();
-                                Rect_Tar.Item_be_Connected = false;
-                            }
-                        }
+                        Clear_Rect_Connector(Rect_Tar);
                     }
                     else
                     {
@@ -219,7 +174,7 @@ namespace WPFPriviRel
 
         /// <summary>
         /// Clears both links of a block: the stroke leaves WorkSpace and each end gets a fresh
-        /// Connector. A start block's incoming flag stays set, as it has no real incoming link.
+        /// Connector. A start block has no incoming connector, so its incoming flag stays set.
         /// </summary>
         private void Clear_Rect_Connector(ActionRectangle Rect_Tar)
         {
@@ -232,17 +187,21 @@ namespace WPFPriviRel
                     ActionRectangle Rect_Temp = Con_Temp.Child as ActionRectangle;
                     Rect_Temp._connect_from = new Connector();
                     Rect_Temp.Item_be_Connected = false;
+
+                    Rect_Tar._connect_to = new Connector();
+                    Rect_Tar.Item_Connected = false;
                 }
                 if (Con_Temp.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink)
                 {
                     LoopItemVerLabView Loop_Temp = Con_Temp.Child as LoopItemVerLabView;
                     Loop_Temp._connect_from = new Connector();
                     Loop_Temp.Item_Be_Connected = false;
+
+                    Rect_Tar._connect_to = new Connector();
+                    Rect_Tar.Item_Connected = false;
                 }
-                Rect_Tar._connect_to = new Connector();
-                Rect_Tar.Item_Connected = false;
             }
-            if (Rect_Tar.Item_be_Connected && !Rect_Tar.Is_Start_Item)
+            if (Rect_Tar.Item_be_Connected)
             {
                 Connector Con_Temp = Rect_Tar._connect_from;
                 WorkSpace.Strokes.Remove(Con_Temp.ConnectorStroke);
@@ -251,15 +210,19 @@ namespace WPFPriviRel
                     ActionRectangle Rect_Temp = Con_Temp.Parent as ActionRectangle;
                     Rect_Temp._connect_to = new Connector();
                     Rect_Temp.Item_Connected = false;
+
+                    Rect_Tar._connect_from = new Connector();
+                    Rect_Tar.Item_be_Connected = false;
                 }
                 if (Con_Temp.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
                 {
                     LoopItemVerLabView Loop_Temp = Con_Temp.Parent as LoopItemVerLabView;
                     Loop_Temp._connect_to = new Connector();
                     Loop_Temp.Item_Connected = false;
+
+                    Rect_Tar._connect_from = new Connector();
+                    Rect_Tar.Item_be_Connected = false;
                 }
-                Rect_Tar._connect_from = new Connector();
-                Rect_Tar.Item_be_Connected = false;
             }
         }
 

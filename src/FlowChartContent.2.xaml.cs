@@ -201,6 +201,14 @@ namespace WPFPriviRel
                     Rect_Tar.Item_Connected = false;
                 }
             }
+            Clear_Rect_Incoming(Rect_Tar);
+        }
+
+        /// <summary>
+        /// Clears a block's incoming link, the second half of Clear_Rect_Connector.
+        /// </summary>
+        private void Clear_Rect_Incoming(ActionRectangle Rect_Tar)
+        {
             if (Rect_Tar.Item_be_Connected)
             {
                 Connector Con_Temp = Rect_Tar._connect_from;
@@ -234,7 +242,7 @@ namespace WPFPriviRel
             {
                 Start_AR.Remove(Current_PosItem.Item_Belonged);
             }
-            Multi_Chose_Collection.Remove(Current_PosItem);
+            Unchoose_Item(Current_PosItem);
             WorkSpace.Children.Remove(Current_PosItem);
         }
 
@@ -245,8 +253,22 @@ namespace WPFPriviRel
             Is_Multi_Chosed = false;
             Menu_LoopConnectorClear_Click(sender, e);
             Is_Multi_Chosed = Multi_Temp;
-            Multi_Chose_Collection.Remove(Current_LoopItem);
+            Unchoose_Item(Current_LoopItem);
             WorkSpace.Children.Remove(Current_LoopItem);
+        }
+
+        /// <summary>
+        /// Takes a deleted item out of the selection; when that empties it, the selection ends as
+        /// in Menu_LoopConnectorClear_Click.
+        /// </summary>
+        private void Unchoose_Item(UIElement Item)
+        {
+            if (Multi_Chose_Collection.Remove(Item) && Multi_Chose_Collection.Count == 0)
+            {
+                Is_Multi_Chosed = false;
+                Is_Multi_Chosen = false;
+                (WorkSpace.ContextMenu.Items[(int)ContextMenuMultiItems.ClearConnection] as MenuItem).IsEnabled = false;
+            }
         }
 
         //编辑动作, 与双击相同
@@ -285,6 +307,8 @@ namespace WPFPriviRel
             {
                 Remove_Start_Flag(Start_AR[Last_Button_Num]);
             }
+            // A start block takes no incoming link
+            Clear_Rect_Incoming(Rect_Temp);
             Rect_Temp.Is_Start_Item = true;
             Rect_Temp._Is_Loop_End = true;
             Rect_Temp.Item_Belonged = Last_Button_Num;

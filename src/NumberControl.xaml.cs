@@ -53,11 +53,13 @@ namespace WPFPriviRel
             Name_Text.Visibility = Visibility.Collapsed;
             Name_Box.Visibility = Visibility.Visible;
             // Focus after the closing context menu or message box has restored its own focus
-            Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
-            {
-                Name_Box.Focus();
-                Name_Box.SelectAll();
-            }));
+            Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(Focus_Name_Box));
+        }
+
+        private void Focus_Name_Box()
+        {
+            Name_Box.Focus();
+            Name_Box.SelectAll();
         }
 
         private void Name_Box_KeyDown(object sender, KeyEventArgs e)
@@ -75,7 +77,7 @@ namespace WPFPriviRel
         }
 
         // Takes the typed name (no spaces, at most 25 characters) and raises NameChangedEvent once;
-        // the handler may call ChangeName() again
+        // the handler refuses it by calling ChangeName() again, which brings back the name it had
         private void Commit_Name()
         {
             if (!Is_Renaming)
@@ -95,7 +97,14 @@ namespace WPFPriviRel
             Name_Text.Visibility = Visibility.Visible;
             if (NameChangedEvent != null)
             {
-                NameChangedEvent(this, new NameChangedEventArgs { Name = New_Name, OldName = Old_Name });
+                NameChangedEventArgs args = new NameChangedEventArgs();
+                args.Name = New_Name;
+                args.OldName = Old_Name;
+                NameChangedEvent(this, args);
+            }
+            if (Is_Renaming)
+            {
+                Page_Name = Old_Name;
             }
         }
         #endregion

@@ -53,9 +53,13 @@ namespace WPFPriviRel
             {
                 Grid cell = new Grid();
                 cell.Margin = new Thickness(4, 2, 4, 2);
-                cell.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(56) });
+                ColumnDefinition nameColumn = new ColumnDefinition();
+                nameColumn.Width = new GridLength(56);
+                ColumnDefinition valueColumn = new ColumnDefinition();
+                valueColumn.Width = new GridLength(32);
+                cell.ColumnDefinitions.Add(nameColumn);
                 cell.ColumnDefinitions.Add(new ColumnDefinition());
-                cell.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(32) });
+                cell.ColumnDefinitions.Add(valueColumn);
 
                 TextBlock name = new TextBlock();
                 name.Text = "Servo " + (i + 1);
@@ -129,7 +133,7 @@ namespace WPFPriviRel
         {
             if (Open_Mode == 2 && Stream_In_Use != null)
             {
-                UsbDataTransfer.Exchange(Stream_In_Use, UsbDataTransfer.CMD_LOCK_SERVOS, new byte[0]);
+                UsbDataTransfer.Send(Stream_In_Use, UsbDataTransfer.CMD_LOCK_SERVOS, new byte[0]);
             }
             End();
         }
@@ -233,7 +237,7 @@ namespace WPFPriviRel
             {
                 return;
             }
-            if (Stream_In_Use != null && UsbDataTransfer.Exchange(Stream_In_Use, UsbDataTransfer.CMD_LOCK_SERVOS, new byte[0]) == null)
+            if (Stream_In_Use != null && !UsbDataTransfer.Send(Stream_In_Use, UsbDataTransfer.CMD_LOCK_SERVOS, new byte[0]))
             {
                 Hid_Failed(false);
                 return;
@@ -286,15 +290,16 @@ namespace WPFPriviRel
                 return;
             }
             Stream_In_Use = null;
-            int session = Session;
-            Dispatcher.BeginInvoke(new Action(() =>
+            Dispatcher.BeginInvoke(new Action<int>(Late_Failure), Session);
+        }
+
+        private void Late_Failure(int session)
+        {
+            if (session == Session && Open_Mode != 0)
             {
-                if (session == Session && Open_Mode != 0)
-                {
-                    End();
-                    Raise(4, new ExitEventArgs());
-                }
-            }));
+                End();
+                Raise(4, new ExitEventArgs());
+            }
         }
         #endregion
 
@@ -310,7 +315,10 @@ namespace WPFPriviRel
             {
                 args.Positions[i] = Servo_Sliders[i].Value - Proof[i];
             }
-            ExitEvent?.Invoke(this, args);
+            if (ExitEvent != null)
+            {
+                ExitEvent(this, args);
+            }
         }
 
         /// <summary>

@@ -51,12 +51,28 @@ namespace WPFPriviRel
             for (int i = 0; i < 24; i++)
             {
                 Pose[i] = (byte)pose[i];
-                Slider slider = new Slider { Minimum = 0, Maximum = 255, Value = Pose[i], IsSnapToTickEnabled = true, TickFrequency = 1, Width = 160, Tag = i };
-                TextBlock value = new TextBlock { Width = 30, TextAlignment = TextAlignment.Right };
-                value.SetBinding(TextBlock.TextProperty, new Binding("Value") { Source = slider });
+                Slider slider = new Slider();
+                slider.Minimum = 0;
+                slider.Maximum = 255;
+                slider.Value = Pose[i];
+                slider.IsSnapToTickEnabled = true;
+                slider.TickFrequency = 1;
+                slider.Width = 160;
+                slider.Tag = i;
+                TextBlock value = new TextBlock();
+                value.Width = 30;
+                value.TextAlignment = TextAlignment.Right;
+                Binding valueBinding = new Binding("Value");
+                valueBinding.Source = slider;
+                value.SetBinding(TextBlock.TextProperty, valueBinding);
                 slider.ValueChanged += Slider_ValueChanged;
-                StackPanel row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 2, 16, 2) };
-                row.Children.Add(new TextBlock { Text = "Servo " + (i + 1), Width = 60 });
+                StackPanel row = new StackPanel();
+                row.Orientation = Orientation.Horizontal;
+                row.Margin = new Thickness(0, 2, 16, 2);
+                TextBlock name = new TextBlock();
+                name.Text = "Servo " + (i + 1);
+                name.Width = 60;
+                row.Children.Add(name);
                 row.Children.Add(slider);
                 row.Children.Add(value);
                 ServoGrid.Children.Add(row);

@@ -39,8 +39,6 @@ namespace WPFPriviRel
         public const byte CMD_READ_TABLES = 0xF5;
         public const byte CMD_LOCK_SERVOS = 0xF6;
         public const byte CMD_CHART_RECORD = 0xF7;
-        public const byte CMD_FIRMWARE_DATE = 0xF8;
-        public const byte CMD_USB_MODE = 0xF9;
         public const byte CMD_CHART_NAME = 0xFA;
         public const byte CMD_READ_CHART = 0xFB;
         public const byte CMD_CLEAR_CHART = 0xFC;
@@ -158,6 +156,18 @@ namespace WPFPriviRel
         /// </summary>
         public static List<byte[]> Exchange(Stream stream, byte cmd, byte[] payload)
         {
+            if (!Send(stream, cmd, payload))
+            {
+                return null;
+            }
+            return ReadReply(stream);
+        }
+
+        /// <summary>
+        /// Sends one command and reads nothing back. False when the write fails.
+        /// </summary>
+        public static bool Send(Stream stream, byte cmd, byte[] payload)
+        {
             byte[] frame = BuildFrame(cmd, payload);
             try
             {
@@ -165,9 +175,9 @@ namespace WPFPriviRel
             }
             catch (Exception)
             {
-                return null;
+                return false;
             }
-            return ReadReply(stream);
+            return true;
         }
 
         /// <summary>

@@ -528,6 +528,8 @@ namespace WPFPriviRel
                     
                     Loop_Temp.Item_Content--;
                     Loop_Temp.PosesinLoop[Loop_Temp.Item_Content] = null;
+                    if (Loop_Temp.Item_Content == 0)
+                    { Loop_Temp.Loop_Seted = false; }
                    
                     // One slot is 64 px high, so the container shrinks by exactly one slot.
                     Loop_Temp.ActionRectangleContainer.Height -= 64;

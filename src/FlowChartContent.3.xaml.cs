@@ -288,11 +288,6 @@ namespace WPFPriviRel
                                     InkCanvas.SetLeft(item_loop, thisX - 72);
                                     InkCanvas.SetTop(item_loop, thisY);
                                     thisY += DistanceY;
-                                    if (thisY >= 3800)
-                                    {
-                                        thisY = 100;
-                                        thisX += 300;
-                                    }
 
                                     if (_Is_Last_Are_Loop_Connect)
                                     {//Loop to loop
@@ -375,13 +370,18 @@ namespace WPFPriviRel
                                         Works[tempNUM][itemCount - 1] = tempRef;
                                         Works_Strokes[tempNUM][itemCount - 1] = stroke;
                                     }
+                                    if (thisY >= 3800)
+                                    {
+                                        thisY = 100;
+                                        thisX += 300;
+                                    }
                                     Works[tempNUM][itemCount] = item_loop;
                                     itemCount++;
                                     thisY += 146;
                                     _Is_Last_Are_Loop_Connect = true;
 
                                 }
-                                _Is_Last_A_LoopEnd = true;
+                                _Is_Last_A_LoopEnd = !tempPD[i].Is_Loop_End;
                             }
                             else
                             {
@@ -446,11 +446,6 @@ namespace WPFPriviRel
                                 InkCanvas.SetTop(newRect, thisY);
 
                                 thisY += DistanceY;
-                                if (thisY >= 3800)
-                                {
-                                    thisY = 100;
-                                    thisX += 300;
-                                }
 
                                 //for循环给ActionRectangle添加Pos
                                 for (int j = 0; j < 24; j++)
@@ -492,6 +487,11 @@ namespace WPFPriviRel
                                 stroke.DrawingAttributes.Height = 4;
                                 stroke.DrawingAttributes.Color = Color.FromArgb(255, 0, 255, 255);
                                 stroke.DrawingAttributes.IsHighlighter = false;
+                                if (thisY >= 3800)
+                                {
+                                    thisY = 100;
+                                    thisX += 300;
+                                }
                                 //把线条连接到另两个上
 
                                 if (!_Is_Last_Are_Loop_Connect)
@@ -607,11 +607,6 @@ namespace WPFPriviRel
                                     InkCanvas.SetLeft(item_loop, thisX - 72);
                                     InkCanvas.SetTop(item_loop, thisY);
                                     thisY += DistanceY;
-                                    if (thisY >= 3800)
-                                    {
-                                        thisY = 100;
-                                        thisX += 300;
-                                    }
 
                                     if (_Is_Last_Are_Loop_Connect)
                                     {//Loop to loop
@@ -694,6 +689,11 @@ namespace WPFPriviRel
                                         Works[tempNUM][itemCount - 1] = tempRef;
                                         Works_Strokes[tempNUM][itemCount - 1] = stroke;
                                     }
+                                    if (thisY >= 3800)
+                                    {
+                                        thisY = 100;
+                                        thisX += 300;
+                                    }
                                     Works[tempNUM][itemCount] = item_loop;
                                     itemCount++;
                                     thisY += 146;
@@ -772,22 +772,32 @@ namespace WPFPriviRel
 
                 //显示在工作区UIElement
 
-                WorkSpace.Children.Clear();
-                foreach (UIElement child in Works[NameDict.Keys.Min()])
+                // A file with no records (saved with no connected chain) opens as number 1, empty.
+                if (NameDict.Count > 0)
                 {
-                    if (child != null)
-                        WorkSpace.Children.Add(child);
-                }
-                WorkSpace.Strokes.Clear();
-                foreach (Stroke str in Works_Strokes[NameDict.Keys.Min()])
-                {
-                    if (str != null)
-                        WorkSpace.Strokes.Add(str);
-                }
-                Last_Button_Num = NameDict.Keys.Min();
+                    WorkSpace.Children.Clear();
+                    foreach (UIElement child in Works[NameDict.Keys.Min()])
+                    {
+                        if (child != null)
+                            WorkSpace.Children.Add(child);
+                    }
+                    WorkSpace.Strokes.Clear();
+                    foreach (Stroke str in Works_Strokes[NameDict.Keys.Min()])
+                    {
+                        if (str != null)
+                            WorkSpace.Strokes.Add(str);
+                    }
+                    Last_Button_Num = NameDict.Keys.Min();
 
-                NumberNow.Text = NameDict[NameDict.Keys.Min()];
-                JumpToNumber.Text = NameDict[NameDict.Keys.Min()];
+                    NumberNow.Text = NameDict[NameDict.Keys.Min()];
+                    JumpToNumber.Text = NameDict[NameDict.Keys.Min()];
+                }
+                else
+                {
+                    Last_Button_Num = 1;
+                    NumberNow.Text = "1";
+                    JumpToNumber.Text = "1";
+                }
 
                 //刷新当前流程列
                 NumberContainer.Children.Clear();

@@ -80,8 +80,8 @@ namespace WPFPriviRel
                 }
             }
             // When the open page is deleted, the workspace moves to the lowest remaining number
-            // and restores its saved elements and strokes. That number must also have entries in
-            // Works and Works_Strokes.
+            // and restores its saved elements and strokes, if it has any: a page that was empty
+            // when saved or downloaded keeps its name but has no entry in Works.
             if (Last_Button_Num == index)
             {
                 WorkSpace.Children.Clear();
@@ -91,15 +91,18 @@ namespace WPFPriviRel
                     Last_Button_Num = NameDict.Keys.Min();
                     NumberNow.Text = NameDict[NameDict.Keys.Min()];
                     JumpToNumber.Text = NameDict[NameDict.Keys.Min()];
-                    foreach (UIElement ui in Works[NameDict.Keys.Min()])
+                    if (Works.ContainsKey(NameDict.Keys.Min()))
                     {
-                        if (ui != null)
-                            WorkSpace.Children.Add(ui);
-                    }
-                    foreach (Stroke stroke in Works_Strokes[NameDict.Keys.Min()])
-                    {
-                        if (stroke != null)
-                            WorkSpace.Strokes.Add(stroke);
+                        foreach (UIElement ui in Works[NameDict.Keys.Min()])
+                        {
+                            if (ui != null)
+                                WorkSpace.Children.Add(ui);
+                        }
+                        foreach (Stroke stroke in Works_Strokes[NameDict.Keys.Min()])
+                        {
+                            if (stroke != null)
+                                WorkSpace.Strokes.Add(stroke);
+                        }
                     }
                 }
                 else
@@ -601,7 +604,8 @@ namespace WPFPriviRel
         private HidStream ConnectRobotWithUSB(out double[] Default_Positions, out double[] Default_JeepPositions, out double[] default_WalkPositions)
         {
             // Returns an open stream only when the device answered both requests and all four
-            // checks passed. A failed write or read in the first exchange returns null at once.
+            // checks passed. A failed write or read, or fewer than three table reports, closes the
+            // stream and returns null at once.
             HidStream hidStream = null;
             Default_Positions = new double[24];
             Default_JeepPositions = new double[24];
@@ -633,16 +637,17 @@ namespace WPFPriviRel
                         }
                         catch (Exception e)
                         {
+                            hidStream.Close();
                             return null;
                         }
                         /*==============================================================*/
                         bool circle = true;
                         Collection<byte[]> returnDataPackage = new Collection<byte[]>();
                         Thread.Sleep(1000);
-                        // Reports are read every 10 ms until one holds 0x4f followed by 0x4b. That
-                        // report only ends the exchange and is not stored. The parsing below reads
-                        // the first three stored reports as the positions, Jeep and walk tables,
-                        // in that order.
+                        // Reports are read every 10 ms until one holds 0x4f followed by 0x4b before
+                        // any frame header. That report only ends the exchange and is not stored.
+                        // The parsing below reads the first three stored reports as the positions,
+                        // Jeep and walk tables, in that order.
                         while (circle)
                         {
                             Thread.Sleep(10);
@@ -654,10 +659,16 @@ namespace WPFPriviRel
                             }
                             catch(Exception e)
                             {
+                                hidStream.Close();
                                 return null;
                             }
                             for (int j = 1; j < 64; j++)
                             {
+                                // Bytes after a frame header are pose data, however they read.
+                                if (tempData[j] == 0xff && tempData[j - 1] == 0xff)
+                                {
+                                    break;
+                                }
                                 if (tempData[j] == 0x4b && tempData[j - 1] == 0x4f)
                                 {
                                     circle = false;
@@ -667,6 +678,11 @@ namespace WPFPriviRel
                             {
                                 returnDataPackage.Add(tempData);
                             }
+                        }
+                        if (returnDataPackage.Count < 3)
+                        {
+                            hidStream.Close();
+                            return null;
                         }
 
                         int checkWhetherHasFullItems = 0;
@@ -705,10 +721,18 @@ namespace WPFPriviRel
                         /*===========================读2.0版本时间================*/
                         Thread.Sleep(100);  //转换模式情况延时
                         byte[] readSofVersionDate = new byte[6] { 0x00, 0xff, 0xff, 0x02, 0xf8, 0xfa };
-                        hidStream.Write(readSofVersionDate);
-                        Thread.Sleep(100);  //等待写入情况延时
                         byte[] tempReadBackVersion = new byte[64];
-                        hidStream.Read(tempReadBackVersion);
+                        try
+                        {
+                            hidStream.Write(readSofVersionDate);
+                            Thread.Sleep(100);  //等待写入情况延时
+                            hidStream.Read(tempReadBackVersion);
+                        }
+                        catch (Exception e)
+                        {
+                            hidStream.Close();
+                            return null;
+                        }
                         for (int k = 1; k < 64; k++)
                         {
                             if (tempReadBackVersion[k] == 0xff && tempReadBackVersion[k - 1] == 0xff)
@@ -915,9 +939,10 @@ namespace WPFPriviRel
                             {//入循环确定
                                 //计算入循环的姿态数
                                 int loops = 0;
-                                // Only non-null, set items are counted. The indexed reads below
-                                // still take PosesinLoop[0] to [loops-1], so the set items must
-                                // sit at the front.
+                                // Only non-null, set items are counted, and the reads below take
+                                // them in order from Set_Items, so an unset item anywhere is
+                                // skipped and the first and last set items carry the flags.
+                                List<ActionRectangle> Set_Items = new List<ActionRectangle>();
                                 foreach (ActionRectangle a in ChildLooper.PosesinLoop)
                                 {
                                     if (a != null)
@@ -925,6 +950,7 @@ namespace WPFPriviRel
                                         if (a._Is_Seted)
                                         {
                                             loops++;
+                                            Set_Items.Add(a);
                                         }
                                     }
                                 }
@@ -946,7 +972,7 @@ namespace WPFPriviRel
                                     //处理入循环的第一个
                                     if (ChildLooper.PosesinLoop.Length > 1)
                                     {
-                                        ActionRectangle TheChild = ChildLooper.PosesinLoop[0];
+                                        ActionRectangle TheChild = Set_Items[0];
 
                                         PosData PD1 = new PosData();//PosData类型用于存取 pos,  number,  speed, delay
                                         PD1.number = Number_now;
@@ -969,7 +995,7 @@ namespace WPFPriviRel
                                     //处理入循环的第二个到结尾的第二个
                                     for (int j = 1; j < loops - 1; j++)
                                     {
-                                        ActionRectangle TheChild = ChildLooper.PosesinLoop[j];
+                                        ActionRectangle TheChild = Set_Items[j];
 
                                         PosData PD1 = new PosData();//PosData类型用于存取 pos,  number,  speed, delay
                                         PD1.number = Number_now;
@@ -989,7 +1015,7 @@ namespace WPFPriviRel
                                         }
                                     }
                                     //最后一个与起始不相等：则加上相应的属性
-                                    ActionRectangle TheChild2 = ChildLooper.PosesinLoop[loops - 1];
+                                    ActionRectangle TheChild2 = Set_Items[loops - 1];
 
                                     PosData PD3 = new PosData();//PosData类型用于存取 pos,  number,  speed, delay
                                     PD3.Is_Loop_End = true;

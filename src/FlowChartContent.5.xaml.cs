@@ -243,7 +243,6 @@ namespace WPFPriviRel
                                     InkCanvas.SetLeft(item, the_x - 72);
                                     InkCanvas.SetTop(item, the_y);// 不结束就不增长.
                                     the_y += DistanceY;
-                                    if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                     // The connection type depends on the previous element: 3 when
                                     // it is a loop, 2 when it is an action. The casts below rely
                                     // on pre_is_loop matching the actual type held in the previous
@@ -312,6 +311,7 @@ namespace WPFPriviRel
                                         Works[beforeNum][current_Num - 1] = itema;
                                         Works_Strokes[beforeNum][current_Num - 1] = stroke3; //重新定义.
                                     }
+                                    if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                     Works[beforeNum][current_Num] = item;
 
                                     current_Num++;
@@ -324,7 +324,7 @@ namespace WPFPriviRel
                                     pre_is_loop = true;
                                 }
                                 #endregion
-                                in_loop = true;
+                                in_loop = !POSES[i].Is_Loop_End;
                             }
                             else// not loop start and end.
                             {
@@ -375,7 +375,6 @@ namespace WPFPriviRel
                                 InkCanvas.SetLeft(item, the_x);
                                 InkCanvas.SetTop(item, the_y);
                                 the_y += DistanceY;
-                                if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                 //连接.
                                 for (int k = 0; k < 24; k++) { item.Position[k] = POSES[i].Pos[k]; }
                                 item.Item_Speed = POSES[i].Speed;
@@ -404,6 +403,7 @@ namespace WPFPriviRel
                                 stroke3.DrawingAttributes.Width = 4; stroke3.DrawingAttributes.Height = 4;
                                 stroke3.DrawingAttributes.Color = Colors.Aqua;
                                 stroke3.DrawingAttributes.IsHighlighter = false;
+                                if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                 // Type 1 joins an action to the next action. Type 4 joins a loop
                                 // to the action after it.
                                 if (!pre_is_loop)
@@ -495,7 +495,6 @@ namespace WPFPriviRel
                                     InkCanvas.SetLeft(item, the_x - 72);
                                     InkCanvas.SetTop(item, the_y);// 不结束就不增长.
                                     the_y += DistanceY;
-                                    if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                     if (pre_is_loop)
                                     {
                                         item.Item_Be_Connected = true;
@@ -549,6 +548,7 @@ namespace WPFPriviRel
                                         Works[beforeNum][current_Num - 1] = itema;
                                         Works_Strokes[beforeNum][current_Num - 1] = stroke3; //重新定义.
                                     }
+                                    if (the_y >= 3800) { the_y = 100; the_x += 300; }
                                     Works[beforeNum][current_Num] = item;
 
                                     current_Num++;

@@ -274,14 +274,14 @@ namespace WPFPriviRel
         //编辑动作, 与双击相同
         private void EditMenu_Pos_Click(object sender, RoutedEventArgs e)
         {
-            _test_MouseDoubleClick(Current_PosItem, null);
+            InLoopRect_MouseDoubleClick(Current_PosItem, null);
             // No second press follows a menu edit.
             _isDoubleClick = false;
         }
 
         private void NewRect_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            _test_MouseDoubleClick(sender, e);
+            InLoopRect_MouseDoubleClick(sender, e);
         }
 
         //连接模块: 从模块或循环体的菜单开始连线, 从工作区菜单则由下一个按下的模块开始
@@ -694,12 +694,12 @@ namespace WPFPriviRel
                         In_Loop._Is_Seted = true;
                     }
                     
-                    // In-loop items get the _test_ handlers and a menu whose delete entry runs
+                    // In-loop items get the InLoopRect_ handlers and a menu whose delete entry runs
                     // EditMenu_inLoopPos_Delete_Cliced.
-                    In_Loop.MouseDoubleClick += _test_MouseDoubleClick;
+                    In_Loop.MouseDoubleClick += InLoopRect_MouseDoubleClick;
                     In_Loop.PreviewMouseDown += NewRect_PreviewMouseDown;
-                    In_Loop.MouseLeftButtonUp += _test_MouseLeftButtonUp;
-                    In_Loop.MouseLeftButtonDown += _test_MouseLeftButtonDown;
+                    In_Loop.MouseLeftButtonUp += InLoopRect_MouseLeftButtonUp;
+                    In_Loop.MouseLeftButtonDown += InLoopRect_MouseLeftButtonDown;
 
                     ContextMenu LoopMenu = new ContextMenu();
                     DropShadowEffect DS_M1 = new DropShadowEffect();
@@ -761,7 +761,7 @@ namespace WPFPriviRel
         }
 
         //在循环体中的模块的各个处理事件
-        private void _test_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void InLoopRect_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double click cancels any drag in progress. _isDoubleClick makes the next
             // MouseLeftButtonDown on an in-loop item skip starting a drag-out and clear the flag.
@@ -883,7 +883,7 @@ namespace WPFPriviRel
             // a move.
             _isDown = false;
         }
-        private void _test_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void InLoopRect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (!_isDoubleClick)
             {
@@ -902,7 +902,7 @@ namespace WPFPriviRel
             e.Handled = true;
         }
 
-        private void _test_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void InLoopRect_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Releasing ends either a drop just made or an armed drag-out. In both cases the item
             // stays where it is.

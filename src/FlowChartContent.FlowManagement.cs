@@ -41,12 +41,12 @@ namespace WPFPriviRel
             {
                 TempRecMode.Item_Speed = 30;
             }
-            // In-loop copies get the _test_ mouse handlers rather than the NewRect_ ones, and no
+            // In-loop copies get the InLoopRect_ mouse handlers rather than the NewRect_ ones, and no
             // hover handlers. Their menu offers only edit and remove.
-            TempRecMode.MouseDoubleClick += _test_MouseDoubleClick;
+            TempRecMode.MouseDoubleClick += InLoopRect_MouseDoubleClick;
             TempRecMode.PreviewMouseDown += NewRect_PreviewMouseDown;
-            TempRecMode.MouseLeftButtonUp += _test_MouseLeftButtonUp;
-            TempRecMode.MouseLeftButtonDown += _test_MouseLeftButtonDown;
+            TempRecMode.MouseLeftButtonUp += InLoopRect_MouseLeftButtonUp;
+            TempRecMode.MouseLeftButtonDown += InLoopRect_MouseLeftButtonDown;
             //右键菜单的设置
             ContextMenu TempRectMenu = new ContextMenu();
             DropShadowEffect TempDropShadowEffect = new DropShadowEffect();

@@ -222,10 +222,10 @@ namespace WPFPriviRel
 
 
                                 ActionRectangle in_loop_ar = new ActionRectangle();
-                                in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                 in_loop_ar.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
 
 
                                 //右键菜单
@@ -548,10 +548,10 @@ namespace WPFPriviRel
                                     item_loop.Loop_Seted = true;
 
                                     ActionRectangle in_loop_ar = new ActionRectangle(ItemNumber);
-                                    in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                    in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                     in_loop_ar.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                    in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                    in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                    in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                    in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
 
 
                                     //右键菜单
@@ -717,10 +717,10 @@ namespace WPFPriviRel
                                     in_loop_ar.Is_Special_Item = true;
                                 }
                                 //Make it fine
-                                in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                in_loop_ar.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                 in_loop_ar.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                in_loop_ar.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                in_loop_ar.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
 
 
                                 //右键菜单

@@ -194,10 +194,10 @@ namespace WPFPriviRel
 
                                 #region 填充内部动作.
                                 ActionRectangle item_content = new ActionRectangle();
-                                item_content.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                item_content.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                 item_content.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                item_content.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                item_content.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                item_content.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                item_content.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
                                 contextMenu = new ContextMenu();
                                 DropShadowEffect effect = new DropShadowEffect();
                                 contextMenu.Effect = effect;
@@ -455,10 +455,10 @@ namespace WPFPriviRel
                                     item.ActionRectangleContainer.Height += 64;
                                     item.Loop_Seted = true;
                                     ActionRectangle item_content = new ActionRectangle(ItemNumber);
-                                    item_content.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                    item_content.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                     item_content.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                    item_content.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                    item_content.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                    item_content.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                    item_content.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
                                     //此处是创建右键菜单.
                                     ContextMenu contextMenu = new ContextMenu();
                                     DropShadowEffect effect = new DropShadowEffect();
@@ -578,10 +578,10 @@ namespace WPFPriviRel
                                 {
                                     item_content.Position[k] = POSES[i].Pos[k];
                                 }
-                                item_content.MouseDoubleClick += new MouseButtonEventHandler(_test_MouseDoubleClick);
+                                item_content.MouseDoubleClick += new MouseButtonEventHandler(InLoopRect_MouseDoubleClick);
                                 item_content.PreviewMouseDown += new MouseButtonEventHandler(NewRect_PreviewMouseDown);
-                                item_content.MouseLeftButtonUp += new MouseButtonEventHandler(_test_MouseLeftButtonUp);
-                                item_content.MouseLeftButtonDown += new MouseButtonEventHandler(_test_MouseLeftButtonDown);
+                                item_content.MouseLeftButtonUp += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonUp);
+                                item_content.MouseLeftButtonDown += new MouseButtonEventHandler(InLoopRect_MouseLeftButtonDown);
                                 ContextMenu contextMenu = new ContextMenu();
                                 DropShadowEffect effect = new DropShadowEffect();
                                 contextMenu.Effect = effect;

@@ -1,7 +1,8 @@
 namespace WPFPriviRel
 {
     /// <summary>
-    /// What a Connector joins: the source item first, the sink item second.
+    /// What a Connector joins: the source item first, the sink item second. Connector.ConnectionType
+    /// holds it as an int.
     /// </summary>
     public enum ConnectionType
     {
@@ -9,17 +10,6 @@ namespace WPFPriviRel
         PosItemSourceToLoopItemSink = 2,
         LoopItemSourceToLoopItemSink = 3,
         LoopItemSourceToPosItemSink = 4
-    }
-
-    /// <summary>
-    /// The same codes as ConnectionType, as plain ints for Connector.ConnectionType.
-    /// </summary>
-    public static class ConnectorType
-    {
-        public const int NORMAL = 1;
-        public const int NORMAL_TO_LOOP = 2;
-        public const int Loop_TO_Loop = 3;
-        public const int Loop_TO_NORMAL = 4;
     }
 
     /// <summary>

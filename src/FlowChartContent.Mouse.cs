@@ -603,7 +603,7 @@ namespace WPFPriviRel
             {
                 #region 普通子单元拖动时绘制连线
 
-                if (ItemMoveType == 1)
+                if (ItemMoveType == (int)MoveItemType.InItem)
                 {
                     // When ItemMoveType is 1, MoveTarget must really be an ActionRectangle.
                     // Otherwise 'as' gives null and reading Item_be_Connected on the next line
@@ -639,7 +639,7 @@ namespace WPFPriviRel
                         }
 
                         //std拖动，被输入端连接
-                        if (_Item_Connected_From.ConnectionType == 1)
+                        if (_Item_Connected_From.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
                         {
                             #region std拖动，被输入端连接
 
@@ -1040,7 +1040,7 @@ namespace WPFPriviRel
 
                             #endregion
                         }
-                        else if (_Item_Connected_From.ConnectionType == 4)
+                        else if (_Item_Connected_From.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
                         {
                             #region std拖动，被输入端连接
 
@@ -1425,7 +1425,7 @@ namespace WPFPriviRel
                         }
 
                         //std拖动，被输出端连接
-                        if (_Item_Connected_To.ConnectionType == 1)
+                        if (_Item_Connected_To.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink)
                         {
                             #region std拖动，被输出端连接
 
@@ -1781,7 +1781,7 @@ namespace WPFPriviRel
 
                             #endregion 
                         }
-                        else if (_Item_Connected_To.ConnectionType == 2)
+                        else if (_Item_Connected_To.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink)
                         {
                             #region std拖动，被输出端连接
 
@@ -2138,7 +2138,7 @@ namespace WPFPriviRel
 
                 #region 大循环框拖动时绘制连线
 
-                if (ItemMoveType == 2)
+                if (ItemMoveType == (int)MoveItemType.LoopItem)
                 {
                     // When ItemMoveType is 2, MoveTarget must be a LoopItemVerLabView. Otherwise
                     // 'as' gives null and reading Item_Be_Connected throws a
@@ -2160,7 +2160,7 @@ namespace WPFPriviRel
                         }
 
                         //大循环框拖动，被输入端连接
-                        if (_Item_Connected_From.ConnectionType == 2)
+                        if (_Item_Connected_From.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink)
                         {
                             #region 大循环框拖动，被输入端连接
 
@@ -2510,7 +2510,7 @@ namespace WPFPriviRel
                         // anchors (120,100) and (520,150). The line runs from (240,100) to
                         // (520,100) and down to the tip at (520,50), with barbs at (517,44) and
                         // (523,44).
-                        if (_Item_Connected_From.ConnectionType == 3)
+                        if (_Item_Connected_From.ConnectionType == (int)ConnectionType.LoopItemSourceToLoopItemSink)
                         {
                             #region 大循环框拖动，被输入端连接
 
@@ -2873,7 +2873,7 @@ namespace WPFPriviRel
                         // ConnectionType 4 out of the dragged loop: the start is the loop's anchor
                         // at Left+120, Top+100, and the Child is a block anchored at Left+48,
                         // Top+27. Tip shifts are 27 and 48, and elbows need a gap over 20.
-                        if (_Item_Connected_To.ConnectionType == 4)
+                        if (_Item_Connected_To.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
                         {
                             #region 大循环框拖动，被输出端连接
                             ActionRectangle rec_to = _Item_Connected_To.Child as ActionRectangle;
@@ -3208,7 +3208,7 @@ namespace WPFPriviRel
 
                             #endregion
                         }
-                        else if (_Item_Connected_To.ConnectionType == 3)
+                        else if (_Item_Connected_To.ConnectionType == (int)ConnectionType.LoopItemSourceToLoopItemSink)
                         {
                             #region 大循环框拖动，被输出端连接
 

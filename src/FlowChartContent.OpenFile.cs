@@ -317,7 +317,7 @@ namespace WPFPriviRel
 
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke;
-                                        connector.ConnectionType = ConnectorType.Loop_TO_Loop;
+                                        connector.ConnectionType = (int)ConnectionType.LoopItemSourceToLoopItemSink;
                                         connector.Child = item_loop;
                                         LoopItemVerLabView tempRef = Works[tempNUM][itemCount - 1] as LoopItemVerLabView;
                                         connector.Parent = tempRef;
@@ -358,7 +358,7 @@ namespace WPFPriviRel
 
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke;
-                                        connector.ConnectionType = ConnectorType.NORMAL_TO_LOOP;
+                                        connector.ConnectionType = (int)ConnectionType.PosItemSourceToLoopItemSink;
                                         connector.Child = item_loop;
                                         ActionRectangle tempRef = Works[tempNUM][itemCount - 1] as ActionRectangle;
                                         connector.Parent = tempRef;
@@ -498,7 +498,7 @@ namespace WPFPriviRel
                                 {
                                     Connector connector = new Connector();
                                     connector.ConnectorStroke = stroke;
-                                    connector.ConnectionType = ConnectorType.NORMAL;
+                                    connector.ConnectionType = (int)ConnectionType.PosItemSourceToPosItemSink;
                                     connector.Child = newRect;
                                     ActionRectangle tempRef = Works[tempNUM][itemCount - 1] as ActionRectangle;
                                     connector.Parent = tempRef;
@@ -515,7 +515,7 @@ namespace WPFPriviRel
                                 {
                                     Connector connector = new Connector();
                                     connector.ConnectorStroke = stroke;
-                                    connector.ConnectionType = ConnectorType.Loop_TO_NORMAL;
+                                    connector.ConnectionType = (int)ConnectionType.LoopItemSourceToPosItemSink;
                                     connector.Child = newRect;
                                     LoopItemVerLabView tempRef = Works[tempNUM][itemCount - 1] as LoopItemVerLabView;
                                     connector.Parent = tempRef;
@@ -636,7 +636,7 @@ namespace WPFPriviRel
 
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke;
-                                        connector.ConnectionType = ConnectorType.Loop_TO_Loop;
+                                        connector.ConnectionType = (int)ConnectionType.LoopItemSourceToLoopItemSink;
                                         connector.Child = item_loop;
                                         LoopItemVerLabView tempRef = Works[tempNUM][itemCount - 1] as LoopItemVerLabView;
                                         connector.Parent = tempRef;
@@ -677,7 +677,7 @@ namespace WPFPriviRel
 
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke;
-                                        connector.ConnectionType = ConnectorType.NORMAL_TO_LOOP;
+                                        connector.ConnectionType = (int)ConnectionType.PosItemSourceToLoopItemSink;
                                         connector.Child = item_loop;
                                         ActionRectangle tempRef = Works[tempNUM][itemCount - 1] as ActionRectangle;
                                         connector.Parent = tempRef;

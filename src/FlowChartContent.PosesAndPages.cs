@@ -25,7 +25,7 @@ namespace WPFPriviRel
     private void SetDefaultPosImg_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     {
 
-      if (Mode_Code == 1)
+      if (Mode_Code == (int)RunModes.X4)
       {
         PrimalPositionEditWindow window =
           new PrimalPositionEditWindow(iStream, Proof_Positions, true, Proof_Positions, 0, 0);
@@ -85,7 +85,7 @@ namespace WPFPriviRel
         _isdropping = false;
         _isDragging = false;
         MoveTarget = null;
-        ItemMoveType = 0;
+        ItemMoveType = (int)MoveItemType.NoItem;
       }
     }
 
@@ -443,7 +443,7 @@ namespace WPFPriviRel
     {
       DefaultSelectGrid.Visibility = Visibility.Collapsed;
 
-      if (Mode_Code == 1)
+      if (Mode_Code == (int)RunModes.X4)
       {
         PrimalJeepPositionEditWindow window =
           new PrimalJeepPositionEditWindow(iStream, Proof_JeepPositions, true, Proof_JeepPositions, 0, 0);

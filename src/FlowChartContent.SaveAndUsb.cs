@@ -240,7 +240,7 @@ namespace WPFPriviRel
                         // these four types.
                         while (circle)//针对带循环的情况进行修改
                         {
-                            if (conn.ConnectionType == 1 || conn.ConnectionType == 4)
+                            if (conn.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink || conn.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
                             {
                                 ActionRectangle TheChild = conn.Child as ActionRectangle;
                                 PosData PD1 = new PosData();
@@ -285,7 +285,7 @@ namespace WPFPriviRel
                                     conn = TheChild._connect_to;
                                 }
                             }
-                            else if (conn.ConnectionType == 2 || conn.ConnectionType == 3)  //following is const numbers,the number with 2，3 are loop_start and loop_circle,so there maybe some difficulties to save 
+                            else if (conn.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink || conn.ConnectionType == (int)ConnectionType.LoopItemSourceToLoopItemSink)  //the types 2，3 are loop_start and loop_circle,so there maybe some difficulties to save 
                             {
 
                                 LoopItemVerLabView ChildLooper = conn.Child as LoopItemVerLabView;
@@ -902,7 +902,7 @@ namespace WPFPriviRel
                     #region 循环添加
                     while (circle)//针对带循环的情况进行修改
                     {
-                        if (conn.ConnectionType == 1 || conn.ConnectionType == 4)
+                        if (conn.ConnectionType == (int)ConnectionType.PosItemSourceToPosItemSink || conn.ConnectionType == (int)ConnectionType.LoopItemSourceToPosItemSink)
                         {
                             ActionRectangle TheChild = conn.Child as ActionRectangle;
 
@@ -931,7 +931,7 @@ namespace WPFPriviRel
                                 conn = TheChild._connect_to;
                             }
                         }
-                        else if (conn.ConnectionType == 2 || conn.ConnectionType == 3)  //following is const numbers,the number with 2，3 are loop_start and loop_circle,so there maybe some difficulties to save 
+                        else if (conn.ConnectionType == (int)ConnectionType.PosItemSourceToLoopItemSink || conn.ConnectionType == (int)ConnectionType.LoopItemSourceToLoopItemSink)  //the types 2，3 are loop_start and loop_circle,so there maybe some difficulties to save 
                         {
 
                             LoopItemVerLabView ChildLooper = conn.Child as LoopItemVerLabView;

@@ -274,7 +274,7 @@ namespace WPFPriviRel
                                         //动作按钮连接到当前循环按钮
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke3;
-                                        connector.ConnectionType = 3;
+                                        connector.ConnectionType = (int)ConnectionType.LoopItemSourceToLoopItemSink;
                                         connector.Child = item;
                                         LoopItemVerLabView iteml = (LoopItemVerLabView)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                         connector.Parent = iteml;
@@ -302,7 +302,7 @@ namespace WPFPriviRel
                                         stroke3.DrawingAttributes.IsHighlighter = false;
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke3;
-                                        connector.ConnectionType = 2;
+                                        connector.ConnectionType = (int)ConnectionType.PosItemSourceToLoopItemSink;
                                         connector.Child = item;
                                         ActionRectangle itema = (ActionRectangle)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                         connector.Parent = itema;
@@ -410,7 +410,7 @@ namespace WPFPriviRel
                                 {
                                     Connector connector = new Connector();
                                     connector.ConnectorStroke = stroke3;
-                                    connector.ConnectionType = 1;
+                                    connector.ConnectionType = (int)ConnectionType.PosItemSourceToPosItemSink;
                                     connector.Child = item;
                                     ActionRectangle itema = (ActionRectangle)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                     connector.Parent = itema;
@@ -424,7 +424,7 @@ namespace WPFPriviRel
                                 {
                                     Connector connector = new Connector();
                                     connector.ConnectorStroke = stroke3;
-                                    connector.ConnectionType = 4;
+                                    connector.ConnectionType = (int)ConnectionType.LoopItemSourceToPosItemSink;
                                     connector.Child = item;
                                     LoopItemVerLabView iteml = (LoopItemVerLabView)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                     connector.Parent = iteml;
@@ -513,7 +513,7 @@ namespace WPFPriviRel
                                         //动作按钮连接到当前循环按钮
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke3;
-                                        connector.ConnectionType = 3;
+                                        connector.ConnectionType = (int)ConnectionType.LoopItemSourceToLoopItemSink;
                                         connector.Child = item;
                                         LoopItemVerLabView iteml = (LoopItemVerLabView)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                         connector.Parent = iteml;
@@ -539,7 +539,7 @@ namespace WPFPriviRel
                                         stroke3.DrawingAttributes.IsHighlighter = false;
                                         Connector connector = new Connector();
                                         connector.ConnectorStroke = stroke3;
-                                        connector.ConnectionType = 2;
+                                        connector.ConnectionType = (int)ConnectionType.PosItemSourceToLoopItemSink;
                                         connector.Child = item;
                                         ActionRectangle itema = (ActionRectangle)Works[beforeNum][current_Num - 1];// 为前一个对象.
                                         connector.Parent = itema;

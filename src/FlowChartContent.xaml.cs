@@ -68,7 +68,7 @@ namespace WPFPriviRel
         private object Copy_Target;
         private bool _Rect_Loop_Move_Initialized = false;
         private int ItemNumber = 0;
-        private int ItemMoveType = 0;
+        private int ItemMoveType = (int)MoveItemType.NoItem;
         private int LoopNumber = 0;
         private object MoveTarget = new object();
         private int ItemConnectionNumber = 0;
@@ -93,7 +93,7 @@ namespace WPFPriviRel
         private int CopyType = 0;
         private Rectangle Choose_Rec = new Rectangle();
         private LoopItemVerLabView CurrentLoopItem = new LoopItemVerLabView();
-        private int Mode_Code = 1;//机器人模式指令
+        private int Mode_Code = (int)RunModes.X4;//机器人模式指令
         #endregion
 
         #region 初始化

@@ -51,7 +51,7 @@ namespace WPFPriviRel
             public int number;  //ChartPosition in the Chart
             public string Name; //Name of the position, this is optional!
             /// <summary>
-            /// Holds one entry per motor; the shown code does not fix its length, so it is null
+            /// Holds one entry per motor; its length is not fixed here, so it is null
             /// until assigned.
             /// </summary>
             public int[] Pos;   //Goal position for all motors

@@ -643,7 +643,7 @@ namespace WPFPriviRel
                         {
                             #region std拖动，被输入端连接
 
-                            // From the casts in this handler: ConnectionType 1 joins two
+                            // ConnectionType 1 joins two
                             // ActionRectangles, 2 runs from an ActionRectangle to a
                             // LoopItemVerLabView, 3 joins two LoopItemVerLabViews, and 4 runs from
                             // a LoopItemVerLabView to an ActionRectangle. A block's anchor is

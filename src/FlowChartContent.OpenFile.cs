@@ -49,7 +49,6 @@ namespace WPFPriviRel
                 double thisX = 450;
                 double thisY = 100;
 
-                int num = tempPD.Length;
                 int tempNUM = -1;
                 //循环读取，依旧按编号
                 int groupCount = 0;
@@ -58,7 +57,7 @@ namespace WPFPriviRel
                 bool _Is_FileHasStart = false;
                 bool _Is_Last_A_LoopEnd = false;
                 bool _Is_Last_Are_Loop_Connect = false;
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < tempPD.Length; i++)
                 {
                     //如果这次有发现编号为1的，那ok
                     if (tempPD[i].number == 1 && !_Is_FileHasStart)
@@ -73,7 +72,7 @@ namespace WPFPriviRel
                         groupCount = 0;
                         thisX = 450;
                         thisY = 100;
-                        for (int j = i; j < num; j++)
+                        for (int j = i; j < tempPD.Length; j++)
                         {
                             if (tempPD[j].number == tempNUM)
                             {

@@ -620,14 +620,11 @@ namespace WPFPriviRel
                 if (matched)
                 {
                     Console.WriteLine("find device");
-                    HidDevice hidDevice = dev;
                     //尝试打开设备的输入输出流 stream
-                    bool flag = hidDevice.TryOpen(out DeviceStream deviceStream);
-
-                    if (flag == true)
+                    if (dev.TryOpen(out HidStream deviceStream))
                     {
                         //匹配成功
-                        hidStream = deviceStream as HidStream;
+                        hidStream = deviceStream;
 
                         /* ================读All Dynamixel Data have a try===============*/
                         byte[] readAllDynamixelData = new byte[6] { 0x00, 0xff, 0xff, 0x02, 0xf5, 0xf7 };
